@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MainMenuCamera : MonoBehaviour
+{
+	public Transform targetTrans;
+
+	void LateUpdate()
+	{
+		transform.LookAt(targetTrans);
+	}
+}
