@@ -341,7 +341,7 @@ public static class Scenes {
 		a.colorGradient = MakeGradient(new Color(0.76f, 0.7f, 0.5f), new Color(0.3f, 0.55f, 0.2f), new Color(0.9f, 0.9f, 0.9f));
 		a.randomColorOffset = 0.02f;
 		a.cliffColor = new Color(0.45f, 0.4f, 0.35f);
-		a.cliffAngleCutoff = 0.7f;
+		a.cliffAngleCutoff = 0.95f;
 		a.seaLevel = 0.15f;
 		a.waterPrefab = water.transform;
 		a.generateWater = true;
