@@ -203,7 +203,7 @@ public static class Scenes {
 		CrashAnimation crash = enemy.AddComponent<CrashAnimation>();
 		crash.airSpeed = 100f;
 		HitBox enemyHit = enemy.AddComponent<HitBox>();
-		enemyHit.numHitsToKill = 3;
+		enemyHit.numHitsToKill = 1;
 		enemyHit.onFatalHit.AddListener(e.Crash);
 		UnityEventTools.AddFloatPersistentListener(enemyHit.onFatalHit, crash.BeginCrashing, 30f);
 		enemyHit.onFatalHit.AddListener(detach.Detach);

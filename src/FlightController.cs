@@ -83,9 +83,9 @@ public class FlightController : MonoBehaviour
                 float bankDirection = 0f;
 
                 if (Vector3.Dot(-trans.position.normalized, trans.right) > Vector3.Dot(-trans.position.normalized, -trans.right))
-                    bankDirection = 1f;
-                else
                     bankDirection = -1f;
+                else
+                    bankDirection = 1f;
 
                 bank.z = boundaryBankHelper * bankDirection + randBank;
             }

@@ -30,6 +30,7 @@ public abstract class GameTest {
 	}
 
 	protected static T Find<T> () where T : Object {
-		return Object.FindObjectOfType<T>();
+		T[] found = Object.FindObjectsOfType<T>();
+		return found.Length > 0 ? found[0] : null;
 	}
 }

@@ -33,8 +33,6 @@ namespace UnityEngine {
 
         public int GetInstanceID() { return id; }
 
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
-
         public override bool Equals(object other) { return other is Object && this == (Object)other; }
 
         public override int GetHashCode() { return id; }
@@ -61,11 +59,6 @@ namespace UnityEngine {
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object {
-            T[] found = FindObjectsOfType<T>();
-            return found.Length > 0 ? found[0] : null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object {
             var result = new List<T>();
             foreach (GameObject go in Engine.objects) {
@@ -86,9 +79,6 @@ namespace UnityEngine {
         public string tag { get; set; }
         public int layer { get; set; }
         public Transform transform { get; internal set; }
-
-        public GameObject() : this("New Game Object") {
-        }
 
         public GameObject(string name, params Type[] components) {
             this.name = name;

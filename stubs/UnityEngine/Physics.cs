@@ -1,6 +1,7 @@
 // A plain stand-in for the Unity engine (not Unity's code): plain physics. Non-kinematic bodies
-// move by their velocity; sphere triggers are tested along their path since the last step and send
-// OnTriggerEnter when a pair starts to touch; raycasts test spheres on the mask's layers.
+// move by their velocity; sphere triggers are tested along the path that velocity takes them in the step
+// (a transform set by a script is a teleport, as in Unity, and sweeps nothing) and send OnTriggerEnter
+// when a pair starts to touch; raycasts test spheres on the mask's layers.
 using System;
 using System.Collections.Generic;
 
@@ -19,11 +20,6 @@ namespace UnityEngine {
     public struct Ray {
         Vector3 rayDirection;
 
-        public Ray(Vector3 origin, Vector3 direction) {
-            this.origin = origin;
-            rayDirection = direction.normalized;
-        }
-
         public Vector3 origin { get; set; }
         public Vector3 direction { get { return rayDirection; } set { rayDirection = value.normalized; } }
     }
@@ -32,19 +28,16 @@ namespace UnityEngine {
         public Vector3 velocity;
         public bool isKinematic;
         public bool useGravity = true;
-        public float mass = 1f;
 
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position) {
-            if (!isKinematic) velocity += force / mass * (1f / 60f);
+            if (!isKinematic) velocity += force * (1f / 60f);
         }
     }
 
     public class Collider : Component {
         public bool isTrigger;
-        [NonSerialized] internal Vector3 lastCenter;
-        [NonSerialized] internal int lastStep;
     }
 
     public class SphereCollider : Collider {
@@ -57,7 +50,6 @@ namespace UnityEngine {
 
     public static class Physics {
         static HashSet<long> touching = new HashSet<long>();
-        static int step;
 
         internal static void Reset() {
             touching.Clear();
@@ -77,11 +69,10 @@ namespace UnityEngine {
         }
 
         internal static void Step(float dt) {
-            step++;
             SphereCollider[] spheres = Object.FindObjectsOfType<SphereCollider>();
             var starts = new Vector3[spheres.Length];
             for (int i = 0; i < spheres.Length; i++)
-                starts[i] = spheres[i].lastStep == step - 1 ? spheres[i].lastCenter : spheres[i].transform.position;
+                starts[i] = spheres[i].transform.position;
             foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) {
                 if (body.isKinematic) continue;
                 if (body.useGravity) body.velocity += new Vector3(0f, -9.81f, 0f) * dt;
@@ -104,10 +95,6 @@ namespace UnityEngine {
                 }
             }
             touching = now;
-            foreach (SphereCollider s in spheres) {
-                s.lastCenter = s.transform.position;
-                s.lastStep = step;
-            }
             foreach (var pair in entered) {
                 if (pair.Key.gameObject.activeInHierarchy && pair.Value.gameObject.activeInHierarchy)
                     Engine.SendToObject(pair.Key.gameObject, "OnTriggerEnter", pair.Value);

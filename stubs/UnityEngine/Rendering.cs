@@ -35,6 +35,7 @@ namespace UnityEngine {
             bounds = new Bounds();
         }
 
+        // A hint for the GPU upload; there is no GPU here, so the mesh stays as it is.
         public void MarkDynamic() { }
 
         // Per-vertex normal: the area-weighted face normals of the triangles using that vertex, normalized.
@@ -113,6 +114,7 @@ namespace UnityEngine {
             return (i % size + size) % size;
         }
 
+        // Uploads the pixels to the GPU in Unity; here GetPixel already reads what SetPixel wrote.
         public void Apply() { }
     }
 

@@ -14,7 +14,7 @@ namespace UnityEngine {
         static bool IsEngine(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
         static bool IsSerializableClass(Type t) {
-            return t.IsClass && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
+            return t.IsClass && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !t.IsArray && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
         }
 
         static bool IsSerializableType(Type t) {
