@@ -34,7 +34,6 @@ namespace UnityEngine {
         public static void Start(int index) {
             foreach (GameObject go in objects.ToArray())
                 if (go.transform.parent == null) DestroyNow(go);
-            objects.Clear();
             pendingStart.Clear();
             coroutines.Clear();
             invokes.Clear();

@@ -163,8 +163,6 @@ namespace UnityEngine {
 
         public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
-
         public T GetComponentInChildren<T>() where T : Component {
             T[] found = GetComponentsInChildren<T>();
             return found.Length > 0 ? found[0] : null;

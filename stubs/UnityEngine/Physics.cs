@@ -119,7 +119,7 @@ namespace UnityEngine {
                 float along = Vector3.Dot(toCenter, ray.direction);
                 float sqrMiss = toCenter.sqrMagnitude - along * along;
                 if (along < 0f || sqrMiss > r * r) continue;
-                if (along - (float)Math.Sqrt(r * r - sqrMiss) <= distance) return true;
+                if (along - Mathf.Sqrt(r * r - sqrMiss) <= distance) return true;
             }
             return false;
         }
