@@ -13,7 +13,7 @@ public static class Program {
 		Scenes.Register();
 		Engine.Start(0);
 		string line;
-		while ((line = System.Console.In.ReadLine()) != null)
+		while (!Engine.HasQuit && (line = System.Console.In.ReadLine()) != null)
 			Execute(line, System.Console.Out);
 		if (!Engine.HasQuit) {
 			Application.Quit();

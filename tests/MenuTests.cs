@@ -109,10 +109,14 @@ public class MenuTests : GameTest {
 		Assert.NotEqual(paused, player.position);
 		Assert.DoesNotContain("Paused", Run("show"));
 
+		// Bullets in flight when the game restarts die with it and count nothing in the new game.
+		Run("press Fire", "wait 0.5", "release Fire");
 		Run("press Escape", "wait 0.1", "release Escape", "click Restart", "wait 0.1");
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.True(player == null);
 		Assert.Equal(1f, Time.timeScale);
+		Run("wait 3");
+		Assert.Equal(0, AchievementSystem.Instance.gameShots);
 
 		Run("press Escape", "wait 0.1", "click MainMenu", "wait 0.1");
 		Assert.Equal("MainMenu", Application.loadedLevelName);

@@ -262,7 +262,7 @@ namespace UnityEngine {
         static void Forget(Component c) {
             c.destroyed = true;
             var b = c as MonoBehaviour;
-            if (b == null) return;
+            if ((object)b == null) return;
             StopCoroutines(b);
             invokes.RemoveAll(i => i.Key == b);
             pendingStart.Remove(b);
