@@ -269,7 +269,7 @@ public static class Scenes {
 		Wingman w = go.AddComponent<Wingman>();
 		w.airSpeed = 75f;
 		w.rollRate = 0.02f;
-		w.turnRate = 1f;
+		w.turnRate = 60f;
 		w.target = leader;
 		w.model = Make("Model", go.transform, Vector3.zero).transform;
 
@@ -305,7 +305,7 @@ public static class Scenes {
 		map.mapWidth = 129;
 		map.height = 0.7f;
 		map.prominence = 0.1f;
-		map.smoothing = 1f;
+		map.smoothing = 0.5f;
 		map.erosion = 1f;
 
 		Water water = MeshObject("Water", prefabs, null).AddComponent<Water>();

@@ -58,7 +58,7 @@ public class AITurret : MonoBehaviour {
 				// Tests one entry per frame and wraps i back to 0 after the last, so a search over
 				// N enemies can take up to N frames.
 				if (targets != null) {
-            if (targets[i] != null) {
+            if (i < targets.Length && targets[i] != null) {
                direction = targets[i].transform.position - trans.position;
                if (IsValidTarget(targets[i].transform)) {
                   target = targets[i].transform;

@@ -218,8 +218,8 @@ public class AchievementSystem : MonoBehaviour {
 			return;
 
 		// currentWave above 5 means the 6th wave has begun, so waves 1 to 5 were survived;
-		// gameShots of zero means no tracked shot was fired this game.
-		if (!achievements["teamGame"].earned && currentWave > 5 && gameShots == 0) {
+		// gameKills of zero means no enemy was shot down this game.
+		if (!achievements["teamGame"].earned && currentWave > 5 && gameKills == 0) {
 			achievements["teamGame"].earned = true;
 			if (OnAchievementUnlocked != null) {
 				OnAchievementUnlocked(achievements["teamGame"]);

@@ -40,12 +40,12 @@ public class AchievementsMenu : MonoBehaviour {
 		}
 		highKillsText.text  = ASI.gameKillsRecord.ToString();
 		highWavesText.text  = ASI.gameWavesRecord.ToString();
-		highAccuracyText.text = ASI.gameAccuracyRecord.ToString("0.##") + "%";
+		highAccuracyText.text = (ASI.gameAccuracyRecord * 100.0f).ToString("0.##") + "%";
 		gamesPlayedText.text  = ASI.lifetimeGames.ToString();
 		killsText.text        = ASI.lifetimeKills.ToString();
 		shotsText.text        = ASI.lifetimeShots.ToString();
 		wavesText.text        = ASI.lifetimeWaves.ToString();
-		accuracyText.text     = ASI.lifetimeAccuracy.ToString("0.##") + "%";
+		accuracyText.text     = ASI.lifetimeShots > 0 ? (ASI.lifetimeAccuracy * 100.0f).ToString("0.##") + "%" : "0%";
 	}
 
 	/// <summary>

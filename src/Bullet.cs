@@ -47,7 +47,9 @@ public class Bullet : MonoBehaviour {
 		this.collidedWithPlayer   = 0;
 		this.startPosition       = this.rbody.position;
 		this.rbody.velocity      = transform.forward * this.speed + inheritedVelocity;
-		// Disable is invoked by name, so renaming that method stops bullets from expiring.
+		// Disable is invoked by name, so renaming that method stops bullets from expiring. A reused
+		// bullet's earlier Disable is cancelled so that it cannot end the new shot early.
+		CancelInvoke("Disable");
 		Invoke("Disable", this.lifeTime);
 	}
 

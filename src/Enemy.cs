@@ -201,11 +201,12 @@ public class Enemy : MonoBehaviour
             while (Time.timeScale == 0f)
                 yield return null;
 
-            // A new enemy starts out breaking off, so firing holds here until a target is chosen.
+            // Firing holds here while the enemy breaks off, as a new enemy starts out doing; the loop
+            // below fires only during a chase of a live target.
             while (breakingOff)
                 yield return null;
 
-            while (target != null && target.gameObject.activeSelf && !crashed)
+            while (target != null && target.gameObject.activeSelf && !crashed && !breakingOff && target.tag != "Dead")
             {
                 Vector3 direction = (target.position + target.forward * 75f * Time.deltaTime) - trans.position;
                 // dot product determines whether the target is within about 18º of the enemy's heading

@@ -49,7 +49,7 @@ public class HeightMap : MonoBehaviour {
             int z2 = Random.Range(0, mapWidth + 1);
             for (int j = 0; j < mapWidth; j++) {
                 for (int k = 0; k < mapWidth; k++) {
-                    if ((z1 - x1) * (k - x2) - (z2 - x2) * (j - x1) > 0) {
+                    if ((x2 - x1) * (k - z1) - (z2 - z1) * (j - x1) > 0) {
                         terrain[j, k] += delta;
                     } else {
                         terrain[j, k] -= delta;
@@ -65,7 +65,7 @@ public class HeightMap : MonoBehaviour {
                     terrain[k, l] = terrain[k - 1, l] * (1 - weight) + terrain[k, l] * weight;
                 }
             }
-            for (int k = mapWidth - 2; k < -1; k--) {
+            for (int k = mapWidth - 2; k > -1; k--) {
                 for (int l = 0; l < mapWidth; l++) {
                     terrain[k, l] = terrain[k + 1, l] * (1 - weight) + terrain[k, l] * weight;
                 }
@@ -76,7 +76,7 @@ public class HeightMap : MonoBehaviour {
                 }
             }
             for (int k = 0; k < mapWidth; k++) {
-                for (int l = mapWidth; l < -1; l--) {
+                for (int l = mapWidth - 2; l > -1; l--) {
                     terrain[k, l] = terrain[k, l + 1] * (1 - weight) + terrain[k, l] * weight;
                 }
             }
@@ -102,10 +102,10 @@ public class HeightMap : MonoBehaviour {
                             }
                         }
                     }
-                    if (Mathf.Abs(d) <= talus) {
+                    if (Mathf.Abs(d) > talus) {
                         d = (d - talus * Mathf.Sign(d)) * 0.5f;
-                        terrain[k, l] -= d;
-                        terrain[n1, n2] += d;
+                        terrain[k, l] += d;
+                        terrain[n1, n2] -= d;
                     }
                 }
             }
@@ -122,13 +122,16 @@ public class HeightMap : MonoBehaviour {
 
         }
 
+        if (heightMap != null)
+            Destroy(heightMap);
         heightMap = new Texture2D(mapWidth, mapWidth);
 
         float buffer = maxZ - minZ;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
                 terrain[k, l] = (terrain[k, l] - minZ) / (buffer);
-                terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
+                if (terrain[k, l] > 0)
+                    terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
                 terrain[k, l] *= height;
                 heightMap.SetPixel(k, l, new Color(terrain[k, l], terrain[k, l], terrain[k, l], terrain[k, l]));
             }
@@ -174,7 +177,7 @@ public class HeightMap : MonoBehaviour {
                     terrain[k, l] = terrain[k - 1, l] * (1 - weight) + terrain[k, l] * weight;
                 }
             }
-            for (int k = mapWidth - 2; k < -1; k--) {
+            for (int k = mapWidth - 2; k > -1; k--) {
                 for (int l = 0; l < mapWidth; l++) {
                     terrain[k, l] = terrain[k + 1, l] * (1 - weight) + terrain[k, l] * weight;
                 }
@@ -185,7 +188,7 @@ public class HeightMap : MonoBehaviour {
                 }
             }
             for (int k = 0; k < mapWidth; k++) {
-                for (int l = mapWidth; l < -1; l--) {
+                for (int l = mapWidth - 2; l > -1; l--) {
                     terrain[k, l] = terrain[k, l + 1] * (1 - weight) + terrain[k, l] * weight;
                 }
             }
@@ -211,10 +214,10 @@ public class HeightMap : MonoBehaviour {
                             }
                         }
                     }
-                    if (Mathf.Abs(d) <= talus) {
+                    if (Mathf.Abs(d) > talus) {
                         d = (d - talus * Mathf.Sign(d)) * 0.5f;
-                        terrain[k, l] -= d;
-                        terrain[n1, n2] += d;
+                        terrain[k, l] += d;
+                        terrain[n1, n2] -= d;
                     }
                 }
             }
@@ -231,13 +234,16 @@ public class HeightMap : MonoBehaviour {
 
         }
 
+        if (heightMap != null)
+            Destroy(heightMap);
         heightMap = new Texture2D(mapWidth, mapWidth);
 
         float buffer = maxZ - minZ;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
                 terrain[k, l] = (terrain[k, l] - minZ) / (buffer);
-                terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
+                if (terrain[k, l] > 0)
+                    terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
                 terrain[k, l] *= height;
                 heightMap.SetPixel(k, l, new Color(terrain[k, l], terrain[k, l], terrain[k, l], terrain[k, l]));
             }
@@ -279,7 +285,7 @@ public class HeightMap : MonoBehaviour {
 					terrain [x, z] = terrain [x - 1, z] * (1 - weight) + terrain [x, z] * weight;
 				}
 			}
-			for (x = mapWidth - 2; x < -1; x--) {
+			for (x = mapWidth - 2; x > -1; x--) {
 				for (z = 0; z < mapWidth; z++) {
 					terrain [x, z] = terrain [x + 1, z] * (1 - weight) + terrain [x, z] * weight;
 				}
@@ -290,23 +296,11 @@ public class HeightMap : MonoBehaviour {
 				}
 			}
 			for (x = 0; x < mapWidth; x++) {
-				for (z = mapWidth; z < -1; z--) {
+				for (z = mapWidth - 2; z > -1; z--) {
 					terrain [x, z] = terrain [x, z + 1] * (1 - weight) + terrain [x, z] * weight;
 				}
 			}
 		}
-		float minZ = float.MaxValue;
-		float maxZ = float.MinValue;
-		for (x = 0; x < mapWidth; x++) {
-			for (z = 0; z < mapWidth; z++) {
-				if (terrain[x, z] > maxZ)
-					maxZ = terrain[x, z];
-				if (terrain[x, z] < minZ)
-					minZ = terrain[x, z];
-			}
-
-		}
-
         float talus = 16f / mapWidth;
         for (int j = 0; j < erosion * 5; j++) {
             for (x = 0; x < mapWidth; x++) {
@@ -328,22 +322,37 @@ public class HeightMap : MonoBehaviour {
                             }
                         }
                     }
-                    if (Mathf.Abs(d) <= talus) {
+                    if (Mathf.Abs(d) > talus) {
                         d = (d - talus * Mathf.Sign(d)) * 0.5f;
-                        terrain[x, z] -= d;
-                        terrain[n1, n2] += d;
+                        terrain[x, z] += d;
+                        terrain[n1, n2] -= d;
                     }
                 }
             }
         }
 
+		float minZ = float.MaxValue;
+		float maxZ = float.MinValue;
+		for (x = 0; x < mapWidth; x++) {
+			for (z = 0; z < mapWidth; z++) {
+				if (terrain[x, z] > maxZ)
+					maxZ = terrain[x, z];
+				if (terrain[x, z] < minZ)
+					minZ = terrain[x, z];
+			}
+
+		}
+
+		if (heightMap != null)
+			Destroy(heightMap);
 		heightMap = new Texture2D(mapWidth, mapWidth);
 
 		float buffer = maxZ - minZ;
 		for (x = 0; x < mapWidth; x++) {
 			for (z = 0; z < mapWidth; z++) {
 				terrain[x, z] = (terrain[x, z] - minZ) / (buffer);
-                terrain[x, z] = Mathf.Pow(terrain[x, z], 1 + prominence / terrain[x, z]);
+                if (terrain[x, z] > 0)
+                    terrain[x, z] = Mathf.Pow(terrain[x, z], 1 + prominence / terrain[x, z]);
                 terrain[x, z] *= height;
 				heightMap.SetPixel(x, z, new Color(terrain[x, z], terrain[x, z], terrain[x, z], terrain[x, z]));
 			}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public static class HeightMapGenerator {
-    public static void FaultMap(Texture2D heightMap, int seed, int iterations, int mapWidth, float height, float prominence, int erosion, int smoothing) {
+    public static Texture2D FaultMap(Texture2D heightMap, int seed, int iterations, int mapWidth, float height, float prominence, int erosion, int smoothing) {
         float startTime = Time.realtimeSinceStartup;
         Random.seed = seed;
         float[,] terrain = new float[mapWidth, mapWidth];
@@ -19,7 +19,7 @@ public static class HeightMapGenerator {
             int z2 = Random.Range(0, mapWidth + 1);
             for (int j = 0; j < mapWidth; j++) {
                 for (int k = 0; k < mapWidth; k++) {
-                    if ((z1 - x1) * (k - x2) - (z2 - x2) * (j - x1) > 0) {
+                    if ((x2 - x1) * (k - z1) - (z2 - z1) * (j - x1) > 0) {
                         terrain[j, k] += delta;
                     }
                     else {
@@ -36,7 +36,7 @@ public static class HeightMapGenerator {
                     terrain[k, l] = terrain[k - 1, l] * (1 - weight) + terrain[k, l] * weight;
                 }
             }
-            for (int k = mapWidth - 2; k < -1; k--) {
+            for (int k = mapWidth - 2; k > -1; k--) {
                 for (int l = 0; l < mapWidth; l++) {
                     terrain[k, l] = terrain[k + 1, l] * (1 - weight) + terrain[k, l] * weight;
                 }
@@ -47,7 +47,7 @@ public static class HeightMapGenerator {
                 }
             }
             for (int k = 0; k < mapWidth; k++) {
-                for (int l = mapWidth; l < -1; l--) {
+                for (int l = mapWidth - 2; l > -1; l--) {
                     terrain[k, l] = terrain[k, l + 1] * (1 - weight) + terrain[k, l] * weight;
                 }
             }
@@ -66,7 +66,8 @@ public static class HeightMapGenerator {
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
                 terrain[k, l] = (terrain[k, l] - minZ) / (buffer);
-                terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
+                if (terrain[k, l] > 0)
+                    terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
                 terrain[k, l] *= height;
             }
         }
@@ -91,10 +92,10 @@ public static class HeightMapGenerator {
                             }
                         }
                     }
-                    if (Mathf.Abs(d) <= talus) {
+                    if (Mathf.Abs(d) > talus) {
                         d = (d - talus * Mathf.Sign(d)) * 0.5f;
-                        terrain[k, l] -= d;
-                        terrain[n1, n2] += d;
+                        terrain[k, l] += d;
+                        terrain[n1, n2] -= d;
                     }
                 }
             }
@@ -111,5 +112,6 @@ public static class HeightMapGenerator {
         heightMap.wrapMode = TextureWrapMode.Clamp;
         heightMap.Apply();
         Debug.Log("Height map generation took " + (Time.realtimeSinceStartup - startTime) + "seconds");
+        return heightMap;
     }
 }

@@ -76,7 +76,7 @@ public class InGameMenuController : MonoBehaviour {
         }
         string accuracyString;
         if (system.gameKills > 0)
-            accuracyString = system.gameAccuracy.ToString("0.##") + "%";
+            accuracyString = (system.gameAccuracy * 100).ToString("0.##") + "%";
         else
             accuracyString = "0%";
         scoreText.text = "Waves: " + system.gameWaves + "\nKills: " + system.gameKills + "\nAccuracy: " + accuracyString;

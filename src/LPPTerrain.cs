@@ -157,6 +157,7 @@ public class LPPTerrain : MonoBehaviour
 
 		if (chunks == 1)
 		{
+			DestroyExtraChildChunks(0);
 			GenerateMesh();
 		}
 		else
@@ -172,6 +173,7 @@ public class LPPTerrain : MonoBehaviour
 			{
 				childChunks.Add(BuildChildObject());
 			}
+			DestroyExtraChildChunks(numChunks);
 				
 			var newRect = new Rect();
 
@@ -419,6 +421,11 @@ public class LPPTerrain : MonoBehaviour
 
 		if (scatterParent != null)
 		{
+			MeshFilter[] oldScatters = scatterParent.GetComponentsInChildren<MeshFilter>();
+			for (int i = 0; i < oldScatters.Length; i++)
+			{
+				DestroyImmediate(oldScatters[i].sharedMesh);
+			}
 			DestroyImmediate(scatterParent.gameObject);
 		}
 

@@ -70,7 +70,7 @@ public class Wingman : MonoBehaviour {
             }
             currentTurnRate = Mathf.Clamp(currentTurnRate, -1, 1);
 
-            trans.rotation = Quaternion.RotateTowards(currentRotation, lookRotation, Mathf.Abs(currentTurnRate * turnRate));
+            trans.rotation = Quaternion.RotateTowards(currentRotation, lookRotation, Mathf.Abs(currentTurnRate * turnRate) * Time.deltaTime);
 
             //to bank into turns
             angle = Vector3.Angle(trans.forward, previousForward);

@@ -28,8 +28,8 @@ public class Zoom : MonoBehaviour {
         float t = 0;
         float i = 0;
 
-        while (enabled = true) {
-            while(Time.timeScale == 0) {
+        while (true) {
+            while(Time.timeScale == 0 || !enabled) {
                 yield return null;
             }
             if (Input.GetMouseButton(1)) {

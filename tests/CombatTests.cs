@@ -237,6 +237,13 @@ public class CombatTests : GameTest {
 			Vector3 offset = Player.InverseTransformPoint(w.transform.position);
 			Assert.True(Mathf.Abs(Mathf.Abs(offset.x) - 40f) < 1f && offset.z > -61f && offset.z < -57f);
 		}
+		// Off its slot, a wingman turns back at no more than turnRate degrees a second and banks at most 90.
+		Wingman wingman = Find<Wingman>();
+		Vector3 away = -Player.right;
+		Stage(wingman, wingman.transform.position + away * 100f, away);
+		Run("wait 1");
+		Assert.InRange(Vector3.Angle(away, wingman.transform.forward), 10f, wingman.turnRate);
+		Assert.InRange(wingman.model.localEulerAngles.z, 90f, 270f);
 	}
 
 	[Fact]
@@ -292,7 +299,7 @@ public class CombatTests : GameTest {
 		Run("wait " + (menu.gameOverMenuDelay + menu.gameOVerMenuFadeTime / 2f));
 		Assert.True(menu.blackout.alpha > 0.4f && menu.blackout.alpha < 0.6f && Time.timeScale == 1f);
 		Run("wait " + (menu.gameOVerMenuFadeTime / 2f + 0.1f));
-		Assert.Contains("text Score \"Waves: 1\\nKills: 1\\nAccuracy: 0.33%\" alpha 1", Run("show"));
+		Assert.Contains("text Score \"Waves: 1\\nKills: 1\\nAccuracy: 33.33%\" alpha 1", Run("show"));
 		Assert.Equal(0f, Time.timeScale);
 		AchievementSystem stats = AchievementSystem.Instance;
 		Assert.Equal(1, stats.gameKillsRecord);
@@ -331,7 +338,7 @@ public class CombatTests : GameTest {
 		shown = Run("wait 3.2", "click Achievements", "show");
 		Assert.Contains("text Name \"Shoot the Hostage\" alpha 1", shown);
 		Assert.Contains("text Name \"The McClane\" alpha 0.5", shown);
-		foreach (string stat in new[] { "HighKills \"4", "HighWaves \"1", "HighAccuracy \"2%", "GamesPlayed \"1", "Kills \"4", "Shots \"2", "Waves \"1", "Accuracy \"2%" })
+		foreach (string stat in new[] { "HighKills \"4", "HighWaves \"1", "HighAccuracy \"200%", "GamesPlayed \"1", "Kills \"4", "Shots \"2", "Waves \"1", "Accuracy \"200%" })
 			Assert.Contains("text " + stat + "\" alpha 1", shown);
 	}
 
@@ -382,18 +389,19 @@ public class CombatTests : GameTest {
 	}
 
 	[Fact]
-	public void FiveWavesGiveTeamGameWithoutShotsSprayAndPrayWithoutZoom () {
+	public void FiveWavesGiveTeamGameWithoutKillsSprayAndPrayWithoutZoom () {
 		StartGame();
 		string log = "";
 		AchievementSystem.AchievementUnlocked unlocked = a => log += a.name + ";";
 		AchievementSystem.OnAchievementUnlocked += unlocked;
 		try {
+			InLine(Live()[0], 50f);
 			Run("press Mouse1", "press Fire", "wait 0.05", "release Mouse1", "release Fire", "wait 2.6");
 			FiveWaves();
-			Assert.Equal("", log);
+			Assert.Equal("Hot Start;", log);
 			Run("press Escape", "wait 0.05", "release Escape", "click Restart", "wait 0.1");
 			FiveWaves();
-			Assert.Equal("It's a Team Game;Spray and Pray;", log);
+			Assert.Equal("Hot Start;It's a Team Game;Spray and Pray;", log);
 		} finally {
 			AchievementSystem.OnAchievementUnlocked -= unlocked;
 		}
@@ -412,7 +420,15 @@ public class CombatTests : GameTest {
 	public void TurretsShootOnlyAtEnemiesBehindAboveAndInRange () {
 		StartGame();
 		AITurret turret = Find<AITurret>();
-		Enemy enemy = Live()[0];
+		// A wave of no planes, then a smaller one, while the turret scans: it takes up the new planes.
+		EnemySpawner spawner = Find<EnemySpawner>();
+		spawner.numGroupsToSpawn = 0;
+		spawner.Invoke("SpawnNewWave", 0f);
+		Run("wait 0.1");
+		spawner.numGroupsToSpawn = 1;
+		spawner.Invoke("SpawnNewWave", 0f);
+		Run("wait 0.1");
+		Enemy enemy = Live()[6];
 		turret.onShoot.AddListener(() => shots++);
 		Assert.Equal(0, ShotsAt(turret, enemy, new Vector3(0f, -30f, -150f)));
 		Assert.Equal(0, ShotsAt(turret, enemy, new Vector3(200f, 10f, -100f)));

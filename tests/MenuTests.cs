@@ -60,10 +60,16 @@ public class MenuTests : GameTest {
 		Assert.Contains("text Name \"The McClane\" alpha 0.5", shown);
 		Assert.Equal(8, Find<VerticalLayoutGroup>().transform.childCount);
 		Assert.Contains("text Shots \"4\" alpha 1", shown);
-		Assert.Contains("text Accuracy \"0.25%\" alpha 1", shown);
+		Assert.Contains("text Accuracy \"25%\" alpha 1", shown);
 		Assert.Contains("no button Play can be clicked", Run("click Play"));
 		Assert.DoesNotContain("Shoot the Hostage", Run("click Back", "show"));
 		Assert.Equal("", Run("click Play"));
+		// Before any shot the accuracy is 0%.
+		AchievementSystem.Instance.lifetimeShots = 0;
+		AchievementSystem.Instance.lifetimeKills = 0;
+		Run("wait 0.1");
+		Application.LoadLevel("MainMenu");
+		Assert.Contains("text Accuracy \"0%\" alpha 1", Run("wait 0.1", "click Achievements", "show"));
 	}
 
 	[Fact]

@@ -62,6 +62,55 @@ public class TerrainTests : GameTest {
 		return values;
 	}
 
+	// The mean rise between neighbouring cells along x.
+	static float Slope (float[] map, int width) {
+		float sum = 0f;
+		for (int i = 0; i + 1 < map.Length; i++)
+			if ((i + 1) % width != 0)
+				sum += Mathf.Abs(map[i + 1] - map[i]);
+		return sum / map.Length;
+	}
+
+	// The mean difference between a map and another read that many cells further along x and z.
+	static float Mismatch (float[] a, float[] b, int width, int shift) {
+		float sum = 0f;
+		for (int x = 0; x + shift < width; x++)
+			for (int z = 0; z + shift < width; z++)
+				sum += Mathf.Abs(b[(z + shift) * width + x + shift] - a[z * width + x]);
+		return sum / ((width - shift) * (width - shift));
+	}
+
+	[Fact]
+	public void ErosionWearsSteepSlopesAndSmoothingShiftsNothing () {
+		HeightMap map = new GameObject("Map").AddComponent<HeightMap>();
+		map.seed = 1944;
+		map.mapWidth = 129;
+		map.prominence = 0.1f;
+		map.erosion = 1f;
+		map.GenerateHeightMap();
+		float[] eroded = Alphas(map.heightMap);
+		map.erosion = 0f;
+		map.GenerateHeightMap();
+		float[] raw = Alphas(map.heightMap);
+		map.smoothing = 0.5f;
+		map.GenerateHeightMap();
+		float[] smoothed = Alphas(map.heightMap);
+		// Scaled after erosion, the map still spans 0 to its height.
+		Assert.Equal(0f, Mathf.Min(eroded));
+		Assert.Equal(map.height, Mathf.Max(eroded), 4);
+		Assert.True(Slope(eroded, 129) < Slope(raw, 129));
+		Assert.True(Mismatch(raw, smoothed, 129, 0) < Mismatch(raw, smoothed, 129, 3));
+
+		raw = Alphas(HeightMapGenerator.FaultMap(null, 5, 50, 64, 0.8f, 0.1f, 0, 0));
+		smoothed = Alphas(HeightMapGenerator.FaultMap(null, 5, 50, 64, 0.8f, 0.1f, 0, 10));
+		Assert.True(Mismatch(raw, smoothed, 64, 0) < Mismatch(raw, smoothed, 64, 3));
+		// Two faults leave flat ground, which erosion leaves as it is.
+		raw = Alphas(HeightMapGenerator.FaultMap(null, 5, 2, 32, 0.8f, 0.1f, 0, 0));
+		eroded = Alphas(HeightMapGenerator.FaultMap(null, 5, 2, 32, 0.8f, 0.1f, 3, 0));
+		Assert.All(eroded, h => Assert.InRange(h, 0f, 0.8f));
+		Assert.True(Slope(eroded, 32) < Slope(raw, 32));
+	}
+
 	[Fact]
 	public void GetHeightAtReadsTheMapAndClampsToSeaLevel () {
 		LPPTerrain terrain = MenuTerrain();
@@ -69,12 +118,14 @@ public class TerrainTests : GameTest {
 		float sea = terrain.attributes.seaLevel * terrain.attributes.amplitude;
 		bool sawLow = false;
 		for (float x = -990f; x < 1000f; x += 110f) {
-			float raw = terrain.GetHeightAt(x, 300f, false);
-			int u = (int)((x + 1000f) / 2000f * map.width);
-			int v = (int)(1300f / 2000f * map.height);
-			Assert.Equal(map.GetPixel(u, v).a * terrain.attributes.amplitude, raw, 3);
-			Assert.Equal(Mathf.Max(raw, sea), terrain.GetHeightAt(x, 300f, true), 3);
-			sawLow |= raw < sea;
+			for (float z = -900f; z < 1000f; z += 600f) {
+				float raw = terrain.GetHeightAt(x, z, false);
+				int u = (int)((x + 1000f) / 2000f * map.width);
+				int v = (int)((z + 1000f) / 2000f * map.height);
+				Assert.Equal(map.GetPixel(u, v).a * terrain.attributes.amplitude, raw, 3);
+				Assert.Equal(Mathf.Max(raw, sea), terrain.GetHeightAt(x, z, true), 3);
+				sawLow |= raw < sea;
+			}
 		}
 		Assert.True(sawLow);
 	}
@@ -90,6 +141,11 @@ public class TerrainTests : GameTest {
 		Assert.Equal(1000f, chunks[2].size);
 		Assert.True(chunks[2].GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
 		Assert.NotNull(chunks[2].GetComponentInChildren<Water>());
+		// Back to one chunk, the old chunks go.
+		terrain.chunks = 1;
+		terrain.GenerateTerrain();
+		Assert.Single(terrain.GetComponentsInChildren<LPPTerrain>());
+		Assert.True(terrain.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
 
 		terrain.ClearTerrain();
 		Assert.Equal(0, terrain.transform.childCount);
@@ -162,6 +218,8 @@ public class TerrainTests : GameTest {
 		Assert.Equal(first, Alphas(texture));
 		HeightMapGenerator.FaultMap(texture, 6, 50, 32, 0.8f, 0.1f, 1, 1);
 		Assert.NotEqual(first, Alphas(texture));
+		// Given no texture, it hands back the one it made.
+		Assert.Equal(first, Alphas(HeightMapGenerator.FaultMap(null, 5, 50, 32, 0.8f, 0.1f, 1, 1)));
 
 		Mesh grid = LPPTerrainUtilities.BuildGridMesh(100f, 10, 0f, Color.green, Vector3.zero);
 		Assert.Equal(10 * (10 * 6 + 3), grid.vertexCount);

@@ -309,6 +309,10 @@ namespace UnityEngine {
             invokes.Add(new KeyValuePair<MonoBehaviour, KeyValuePair<string, float>>(owner, new KeyValuePair<string, float>(method, Time.time + delay)));
         }
 
+        internal static void CancelInvoke(MonoBehaviour owner, string method) {
+            invokes.RemoveAll(invoke => invoke.Key == (object)owner && invoke.Value.Key == method);
+        }
+
         static void RunInvokes() {
             foreach (var invoke in invokes.ToArray()) {
                 if (invoke.Value.Value > Time.time || !invokes.Remove(invoke)) continue;
