@@ -67,7 +67,6 @@ public class MenuTests : GameTest {
 		// Before any shot the accuracy is 0%.
 		AchievementSystem.Instance.lifetimeShots = 0;
 		AchievementSystem.Instance.lifetimeKills = 0;
-		Run("wait 0.1");
 		Application.LoadLevel("MainMenu");
 		Assert.Contains("text Accuracy \"0%\" alpha 1", Run("wait 0.1", "click Achievements", "show"));
 	}
