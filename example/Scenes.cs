@@ -227,7 +227,7 @@ public static class Scenes {
 		GameObject canvas = UI("Canvas", null);
 		InGameMenuController menu = canvas.AddComponent<InGameMenuController>();
 		menu.gameOverMenuDelay = 2f;
-		menu.gameOVerMenuFadeTime = 1.5f;
+		menu.gameOverMenuFadeTime = 1.5f;
 		GameObject hud = UI("HUD", canvas.transform);
 		RadarBlipController radar = UI("Radar", hud.transform).AddComponent<RadarBlipController>();
 		GameObject blip = UI("Blip", prefabs);

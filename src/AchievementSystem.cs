@@ -98,7 +98,7 @@ public class AchievementSystem : MonoBehaviour {
 	/// still count; the zoom flag is reset for the new game.
 	/// </summary>
 	void OnLevelWasLoaded () {
-		EvaulateHighScores();
+		EvaluateHighScores();
 		this.gameWaves = 0;
 		this.gameKills = 0;
 		this.gameShots = 0;
@@ -108,13 +108,13 @@ public class AchievementSystem : MonoBehaviour {
 	void OnEnable () {
 		Bullet.OnBulletComplete += this.EvaluateBulletHits;
 		EnemySpawner.OnNewWave  += this.EvaluateWave;
-		InGameMenuController.OnGameOver += EvaulateHighScores;
+		InGameMenuController.OnGameOver += EvaluateHighScores;
 	}
 
 	void OnDisable () {
 		Bullet.OnBulletComplete -= this.EvaluateBulletHits;
 		EnemySpawner.OnNewWave  -= this.EvaluateWave;
-		InGameMenuController.OnGameOver -= EvaulateHighScores;
+		InGameMenuController.OnGameOver -= EvaluateHighScores;
 		// Save progress
 		int value = 0;
 		foreach (string key in achievements.Keys) {
@@ -139,7 +139,7 @@ public class AchievementSystem : MonoBehaviour {
 	/// <summary>
 	/// The accuracy record compares kills per shot; for example, 12 kills from 40 shots gives 0.3.
 	/// </summary>
-	void EvaulateHighScores () {
+	void EvaluateHighScores () {
 		if (this.gameKills > this.gameKillsRecord) {
 			this.gameKillsRecord = this.gameKills;
 			PlayerPrefs.SetInt("gameKillsRecord", this.gameKills);
@@ -158,7 +158,7 @@ public class AchievementSystem : MonoBehaviour {
 		int   numPlayer,
 		int   numFriendly,
 		int   numEnemy,
-		float killSqrMgntd
+		float killSqrMagnitude
 	) {
 		// Lifetime stats
 		this.lifetimeShots  += 1;
@@ -194,13 +194,13 @@ public class AchievementSystem : MonoBehaviour {
 		}
 		// 490000 is 700 squared and is compared with the squared distance from the firing point to
 		// the last counted hit; the whites check below uses 100, which is 10 squared.
-		if (!achievements["berenger"].earned && numEnemy > 0 && killSqrMgntd >= 490000.0f) {
+		if (!achievements["berenger"].earned && numEnemy > 0 && killSqrMagnitude >= 490000.0f) {
 			achievements["berenger"].earned = true;
 			if (OnAchievementUnlocked != null) {
 				OnAchievementUnlocked(achievements["berenger"]);
 			}
 		}
-		if (!achievements["whites"].earned && numEnemy > 0 && killSqrMgntd < 100.0f) {
+		if (!achievements["whites"].earned && numEnemy > 0 && killSqrMagnitude < 100.0f) {
 			achievements["whites"].earned = true;
 			if (OnAchievementUnlocked != null) {
 				OnAchievementUnlocked(achievements["whites"]);

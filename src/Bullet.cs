@@ -14,7 +14,7 @@ public class Bullet : MonoBehaviour {
 		int numCollisionsPlayer,
 		int numCollisionsFriendly,
 		int numCollisionsEnemy,
-		float sqrMgntOfLastHit
+		float sqrMagnitudeOfLastHit
 	);
    public static event BulletComplete OnBulletComplete;
 	private int collidedWithPlayer;

@@ -10,7 +10,7 @@ public class InGameMenuController : MonoBehaviour {
     public CanvasGroup inGameMenu;
     public CanvasGroup gameOverMenu;
     public float gameOverMenuDelay;
-    public float gameOVerMenuFadeTime;
+    public float gameOverMenuFadeTime;
     public Text scoreText;
 
     float gameTimeScale;
@@ -82,9 +82,9 @@ public class InGameMenuController : MonoBehaviour {
         scoreText.text = "Waves: " + system.gameWaves + "\nKills: " + system.gameKills + "\nAccuracy: " + accuracyString;
 
         t = 0;
-        while (t < gameOVerMenuFadeTime) {
+        while (t < gameOverMenuFadeTime) {
             t += Time.deltaTime;
-            blackout.alpha = Mathf.Lerp(0, 1, t / gameOVerMenuFadeTime);
+            blackout.alpha = Mathf.Lerp(0, 1, t / gameOverMenuFadeTime);
             yield return null;
         }
         Time.timeScale = 0;

@@ -296,9 +296,9 @@ public class CombatTests : GameTest {
 		Run("press Fire", "wait 0.25", "release Fire", "wait 2.5");
 		enemies[1].transform.position = Player.position;
 		InGameMenuController menu = Find<InGameMenuController>();
-		Run("wait " + (menu.gameOverMenuDelay + menu.gameOVerMenuFadeTime / 2f));
+		Run("wait " + (menu.gameOverMenuDelay + menu.gameOverMenuFadeTime / 2f));
 		Assert.True(menu.blackout.alpha > 0.4f && menu.blackout.alpha < 0.6f && Time.timeScale == 1f);
-		Run("wait " + (menu.gameOVerMenuFadeTime / 2f + 0.1f));
+		Run("wait " + (menu.gameOverMenuFadeTime / 2f + 0.1f));
 		Assert.Contains("text Score \"Waves: 1\\nKills: 1\\nAccuracy: 33.33%\" alpha 1", Run("show"));
 		Assert.Equal(0f, Time.timeScale);
 		AchievementSystem stats = AchievementSystem.Instance;
