@@ -28,8 +28,8 @@ public class BulletPool : MonoBehaviour {
       index = 0;
    }
 
-   public static void FireBullet (Vector3 position, Vector3 distance, Vector3 inheritedVelocity, bool fireEvents) {
-      instance.InstanceFireBullet(position, distance, inheritedVelocity, fireEvents);
+   public static void FireBullet (Vector3 position, Vector3 direction, Vector3 inheritedVelocity, bool fireEvents) {
+      instance.InstanceFireBullet(position, direction, inheritedVelocity, fireEvents);
    }
 
    /// <summary>

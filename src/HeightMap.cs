@@ -110,14 +110,14 @@ public class HeightMap : MonoBehaviour {
                 }
             }
         }
-        float minZ = float.MaxValue;
-        float maxZ = float.MinValue;
+        float minHeight = float.MaxValue;
+        float maxHeight = float.MinValue;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
-                if (terrain[k, l] > maxZ)
-                    maxZ = terrain[k, l];
-                if (terrain[k, l] < minZ)
-                    minZ = terrain[k, l];
+                if (terrain[k, l] > maxHeight)
+                    maxHeight = terrain[k, l];
+                if (terrain[k, l] < minHeight)
+                    minHeight = terrain[k, l];
             }
 
         }
@@ -126,10 +126,10 @@ public class HeightMap : MonoBehaviour {
             Destroy(heightMap);
         heightMap = new Texture2D(mapWidth, mapWidth);
 
-        float buffer = maxZ - minZ;
+        float heightRange = maxHeight - minHeight;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
-                terrain[k, l] = (terrain[k, l] - minZ) / (buffer);
+                terrain[k, l] = (terrain[k, l] - minHeight) / heightRange;
                 if (terrain[k, l] > 0)
                     terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
                 terrain[k, l] *= height;
@@ -222,14 +222,14 @@ public class HeightMap : MonoBehaviour {
                 }
             }
         }
-        float minZ = float.MaxValue;
-        float maxZ = float.MinValue;
+        float minHeight = float.MaxValue;
+        float maxHeight = float.MinValue;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
-                if (terrain[k, l] > maxZ)
-                    maxZ = terrain[k, l];
-                if (terrain[k, l] < minZ)
-                    minZ = terrain[k, l];
+                if (terrain[k, l] > maxHeight)
+                    maxHeight = terrain[k, l];
+                if (terrain[k, l] < minHeight)
+                    minHeight = terrain[k, l];
             }
 
         }
@@ -238,10 +238,10 @@ public class HeightMap : MonoBehaviour {
             Destroy(heightMap);
         heightMap = new Texture2D(mapWidth, mapWidth);
 
-        float buffer = maxZ - minZ;
+        float heightRange = maxHeight - minHeight;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
-                terrain[k, l] = (terrain[k, l] - minZ) / (buffer);
+                terrain[k, l] = (terrain[k, l] - minHeight) / heightRange;
                 if (terrain[k, l] > 0)
                     terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
                 terrain[k, l] *= height;
@@ -331,14 +331,14 @@ public class HeightMap : MonoBehaviour {
             }
         }
 
-		float minZ = float.MaxValue;
-		float maxZ = float.MinValue;
+		float minHeight = float.MaxValue;
+		float maxHeight = float.MinValue;
 		for (x = 0; x < mapWidth; x++) {
 			for (z = 0; z < mapWidth; z++) {
-				if (terrain[x, z] > maxZ)
-					maxZ = terrain[x, z];
-				if (terrain[x, z] < minZ)
-					minZ = terrain[x, z];
+				if (terrain[x, z] > maxHeight)
+					maxHeight = terrain[x, z];
+				if (terrain[x, z] < minHeight)
+					minHeight = terrain[x, z];
 			}
 
 		}
@@ -347,10 +347,10 @@ public class HeightMap : MonoBehaviour {
 			Destroy(heightMap);
 		heightMap = new Texture2D(mapWidth, mapWidth);
 
-		float buffer = maxZ - minZ;
+		float heightRange = maxHeight - minHeight;
 		for (x = 0; x < mapWidth; x++) {
 			for (z = 0; z < mapWidth; z++) {
-				terrain[x, z] = (terrain[x, z] - minZ) / (buffer);
+				terrain[x, z] = (terrain[x, z] - minHeight) / heightRange;
                 if (terrain[x, z] > 0)
                     terrain[x, z] = Mathf.Pow(terrain[x, z], 1 + prominence / terrain[x, z]);
                 terrain[x, z] *= height;

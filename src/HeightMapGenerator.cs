@@ -52,20 +52,20 @@ public static class HeightMapGenerator {
                 }
             }
         }
-        float minZ = float.MaxValue;
-        float maxZ = float.MinValue;
+        float minHeight = float.MaxValue;
+        float maxHeight = float.MinValue;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
-                if (terrain[k, l] > maxZ)
-                    maxZ = terrain[k, l];
-                if (terrain[k, l] < minZ)
-                    minZ = terrain[k, l];
+                if (terrain[k, l] > maxHeight)
+                    maxHeight = terrain[k, l];
+                if (terrain[k, l] < minHeight)
+                    minHeight = terrain[k, l];
             }
         }
-        float buffer = maxZ - minZ;
+        float heightRange = maxHeight - minHeight;
         for (int k = 0; k < mapWidth; k++) {
             for (int l = 0; l < mapWidth; l++) {
-                terrain[k, l] = (terrain[k, l] - minZ) / (buffer);
+                terrain[k, l] = (terrain[k, l] - minHeight) / heightRange;
                 if (terrain[k, l] > 0)
                     terrain[k, l] = Mathf.Pow(terrain[k, l], 1 + prominence / terrain[k, l]);
                 terrain[k, l] *= height;

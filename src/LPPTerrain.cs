@@ -237,7 +237,7 @@ public class LPPTerrain : MonoBehaviour
 		float irregularity;
 		int x, y;
 
-		float botO = -size * 0.5f;
+		float offset = -size * 0.5f;
 
 		// generate the mesh vertex data
 		for (y = 0; y < width; y++)
@@ -250,10 +250,10 @@ public class LPPTerrain : MonoBehaviour
 
 			for (x = 0; x < width; x++)
 			{
-				botLeft = new Vector3((x + perRowOffset) * spacing + xSpacing + botO, 0, y * spacing + botO);
-				botRight = new Vector3((x + perRowOffset + 1) * spacing + xSpacing + botO, 0, y * spacing + botO);
-				midLeft = new Vector3((x + perRowOffset) * spacing + spacing * 0.5f + xSpacing + botO, 0, (y + 1) * spacing + botO);
-				midRight = new Vector3((x + perRowOffset + 1) * spacing + spacing * 0.5f + xSpacing + botO, 0, (y + 1) * spacing + botO);
+				botLeft = new Vector3((x + perRowOffset) * spacing + xSpacing + offset, 0, y * spacing + offset);
+				botRight = new Vector3((x + perRowOffset + 1) * spacing + xSpacing + offset, 0, y * spacing + offset);
+				midLeft = new Vector3((x + perRowOffset) * spacing + spacing * 0.5f + xSpacing + offset, 0, (y + 1) * spacing + offset);
+				midRight = new Vector3((x + perRowOffset + 1) * spacing + spacing * 0.5f + xSpacing + offset, 0, (y + 1) * spacing + offset);
 
 				botLeft.x = Mathf.Clamp(botLeft.x, -size * 0.5f, size * 0.5f);
 				botRight.x = Mathf.Clamp(botRight.x, -size * 0.5f, size * 0.5f);
@@ -303,7 +303,7 @@ public class LPPTerrain : MonoBehaviour
 				if (y % 2 == 0 && x == 0)
 				{
 					// if even row, build left side face
-					extra = new Vector3(-size * 0.5f, 0, (y + 1) * spacing + botO);
+					extra = new Vector3(-size * 0.5f, 0, (y + 1) * spacing + offset);
 					if (attributes.irregularity > 0)
 					{
 						irregularity = GridIrregularity(extra);
@@ -322,7 +322,7 @@ public class LPPTerrain : MonoBehaviour
 				else if (y % 2 != 0 && x == width - 1)
 				{
 					// if odd row, build right side face
-					extra = new Vector3(size * 0.5f, 0, y * spacing + botO);
+					extra = new Vector3(size * 0.5f, 0, y * spacing + offset);
 					if (attributes.irregularity > 0)
 					{
 						irregularity = GridIrregularity(extra);
@@ -370,9 +370,9 @@ public class LPPTerrain : MonoBehaviour
 			// Water Objects
 			if (water == null)
 			{
-				var waterPrefab = Instantiate(attributes.waterPrefab) as Transform;
-				water = waterPrefab.gameObject;
-				waterPrefab.parent = transform;
+				var waterTrans = Instantiate(attributes.waterPrefab) as Transform;
+				water = waterTrans.gameObject;
+				waterTrans.parent = transform;
 			}
 
 			water.transform.localPosition = new Vector3(0, attributes.seaLevel * attributes.amplitude, 0);
