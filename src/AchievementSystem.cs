@@ -48,10 +48,10 @@ public class AchievementSystem : MonoBehaviour {
 	public float lifetimeAccuracy {
 		// A ratio of enemies downed to tracked shots; because one bullet can down two planes, it
 		// can exceed 1.
-		get { return ((float)this.lifetimeKills / (float)this.lifetimeShots); }
+		get { return (float)this.lifetimeKills / this.lifetimeShots; }
 	}
 	public float gameAccuracy {
-		get { return ((float)this.gameKills / (float)this.gameShots); }
+		get { return (float)this.gameKills / this.gameShots; }
 	}
 
 

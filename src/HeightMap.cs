@@ -56,7 +56,7 @@ public class HeightMap : MonoBehaviour {
                     }
                 }
             }
-            delta = Mathf.Lerp(1.25f, 0.25f, (float)i / (float)iterations);
+            delta = Mathf.Lerp(1.25f, 0.25f, (float)i / iterations);
         }
         float weight = 0.75f;
         for (int j = 0; j < smoothing * 20; j++) {

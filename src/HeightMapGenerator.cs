@@ -27,7 +27,7 @@ public static class HeightMapGenerator {
                     }
                 }
             }
-            delta = Mathf.Lerp(1.25f, 0.25f, (float)i / (float)iterations);
+            delta = Mathf.Lerp(1.25f, 0.25f, (float)i / iterations);
         }
         float weight = 0.75f;
         for (int j = 0; j < smoothing; j++) {

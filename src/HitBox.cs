@@ -14,7 +14,7 @@ public class HitBox : MonoBehaviour {
     void OnTriggerEnter(Collider col) {
         if (col.gameObject.layer == LayerMask.NameToLayer("Bullet")) {
             hit += 1;
-            onNonFatalHit.Invoke((float)(numHitsToKill - hit) / (float)numHitsToKill);
+            onNonFatalHit.Invoke((float)(numHitsToKill - hit) / numHitsToKill);
         }
         else {
             hit = numHitsToKill;

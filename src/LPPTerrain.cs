@@ -77,7 +77,7 @@ public class LPPTerrain : MonoBehaviour
 			var remainder = height % (1.0f/attributes.layers);
 			var upDown = remainder > (1.0f / attributes.layers) * 0.5f ? -1 : 1;
 
-			height -= remainder + (remainder * (attributes.layerRoughness * 0.5f) * (float)upDown);
+			height -= remainder + (remainder * (attributes.layerRoughness * 0.5f) * upDown);
 		}
 		
 		return height * attributes.amplitude;
@@ -193,8 +193,8 @@ public class LPPTerrain : MonoBehaviour
 			{
 				for (var z = 0; z < chunks; z++)
 				{
-					pos.x = -startValue + localOffsetToChunk + (float)x * smallSize;
-					pos.z = -startValue + localOffsetToChunk + (float)z * smallSize;
+					pos.x = -startValue + localOffsetToChunk + x * smallSize;
+					pos.z = -startValue + localOffsetToChunk + z * smallSize;
 
 					childChunks[index].transform.localPosition = pos;
 
