@@ -59,7 +59,6 @@ public class AITurret : MonoBehaviour {
 				// N enemies can take up to N frames.
 				if (targets != null) {
             if (i < targets.Length && targets[i] != null) {
-               direction = targets[i].transform.position - trans.position;
                if (IsValidTarget(targets[i].transform)) {
                   target = targets[i].transform;
                }

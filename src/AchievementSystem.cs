@@ -66,16 +66,15 @@ public class AchievementSystem : MonoBehaviour {
 	/// flag.
 	/// </summary>
 	public AchievementSystem () {
-		var achs =  new Dictionary<string, Achievement>();
-		achs.Add("hostage",     new Achievement("Shoot the Hostage",        "Kill an enemy with a bullet that passes through your wingman."));
-		achs.Add("mcclane",     new Achievement("The McClane",              "Kill an enemy with a bullet that passes through your own plane."));
-		achs.Add("hotStart",    new Achievement("Hot Start",                "Kill an enemy on your first shot of a game."));
-		achs.Add("teamGame",    new Achievement("It's a Team Game",         "Survive through the 5th wave without killing an enemy."));
-		achs.Add("sprayAndPray",new Achievement("Spray and Pray",           "Survive through the 5th wave without zooming."));
-		achs.Add("twoBirds",    new Achievement("Two Birds, One Stone",     "Shoot down two enemy planes with the same shot."));
-		achs.Add("berenger",    new Achievement("The Berenger",             "Shoot down an enemy at least 700 meters away."));
-		achs.Add("whites",      new Achievement("The Whites of Their Eyes", "Shoot down an enemy that is less than 10 meters away."));
-      achievements = achs;
+		achievements = new Dictionary<string, Achievement>();
+		achievements.Add("hostage",     new Achievement("Shoot the Hostage",        "Kill an enemy with a bullet that passes through your wingman."));
+		achievements.Add("mcclane",     new Achievement("The McClane",              "Kill an enemy with a bullet that passes through your own plane."));
+		achievements.Add("hotStart",    new Achievement("Hot Start",                "Kill an enemy on your first shot of a game."));
+		achievements.Add("teamGame",    new Achievement("It's a Team Game",         "Survive through the 5th wave without killing an enemy."));
+		achievements.Add("sprayAndPray",new Achievement("Spray and Pray",           "Survive through the 5th wave without zooming."));
+		achievements.Add("twoBirds",    new Achievement("Two Birds, One Stone",     "Shoot down two enemy planes with the same shot."));
+		achievements.Add("berenger",    new Achievement("The Berenger",             "Shoot down an enemy at least 700 meters away."));
+		achievements.Add("whites",      new Achievement("The Whites of Their Eyes", "Shoot down an enemy that is less than 10 meters away."));
 	}
 
 	void Awake () {
@@ -116,10 +115,8 @@ public class AchievementSystem : MonoBehaviour {
 		EnemySpawner.OnNewWave  -= this.EvaluateWave;
 		InGameMenuController.OnGameOver -= EvaluateHighScores;
 		// Save progress
-		int value = 0;
 		foreach (string key in achievements.Keys) {
-			value = achievements[key].earned ? 1 : 0;
-			PlayerPrefs.SetInt(key, value);
+			PlayerPrefs.SetInt(key, achievements[key].earned ? 1 : 0);
 		}
 		PlayerPrefs.SetInt("lifetimeKills", this.lifetimeKills);
 		PlayerPrefs.SetInt("lifetimeShots", this.lifetimeShots);

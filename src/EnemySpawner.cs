@@ -26,7 +26,6 @@ public class EnemySpawner : MonoBehaviour
 
     private GameObject[] currentEnemies;
     private int liveEnemies;
-    private System.Collections.Generic.List<GameObject> targetList;
     private Transform player;
 
     private void Start()

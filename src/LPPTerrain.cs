@@ -417,8 +417,6 @@ public class LPPTerrain : MonoBehaviour
 
 	void SpawnScatterMesh(Mesh mesh)
 	{
-		float startTime = Time.realtimeSinceStartup;
-
 		if (scatterParent != null)
 		{
 			MeshFilter[] oldScatters = scatterParent.GetComponentsInChildren<MeshFilter>();
@@ -554,8 +552,6 @@ public class LPPTerrain : MonoBehaviour
 
 			scatter.Add(objectTrans);
 		}
-
-		startTime = Time.realtimeSinceStartup - startTime;
 	}
 
 	void BuildFaceLand(Vector3 v1, Vector3 v2, Vector3 v3, List<Vector3> verts, List<Vector2> uvs, List<int> tris, List<Color> colors, List<Vector3> normals)
@@ -637,8 +633,7 @@ public class LPPTerrain : MonoBehaviour
 		// calculate noise to get irregularity
 		var x = Mathf.PerlinNoise((point.x / size) * 100, (point.z / size) * 100);
 		var y = Mathf.PerlinNoise((point.x / size) * 10, (point.z / size) * 10);
-		var result = x + y - 1;
-		return result * spacing * attributes.irregularity;
+		return (x + y - 1) * spacing * attributes.irregularity;
 	}
 
 	void DestroyExtraChildChunks(int numToKeep)

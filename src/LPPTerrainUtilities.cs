@@ -182,7 +182,6 @@ public static class LPPTerrainUtilities
 		var x = Mathf.PerlinNoise((point.x / size) * 100, (point.z / size) * 100);
 		var y = Mathf.PerlinNoise((point.x / size) * 10, (point.z / size) * 10);
 
-		var result = x + y - 1;
-		return result;
+		return x + y - 1;
 	}
 }
