@@ -204,7 +204,7 @@ public class LPPTerrain : MonoBehaviour
 					newRect.height = newRect.width;
 
 					childChunks[index].heightMapRect = newRect;
-					childChunks[index].size = size / chunks;
+					childChunks[index].size = smallSize;
 
 					childChunks[index].GenerateMesh();
 

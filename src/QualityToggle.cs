@@ -31,8 +31,8 @@ public class QualityToggle : MonoBehaviour {
         }
     }
 
-    public void ChangeQuality(bool enabled) {
-        if (enabled) {
+    public void ChangeQuality(bool isOn) {
+        if (isOn) {
             QualitySettings.SetQualityLevel(qualityIndex, true);
             LPPTerrain.detailLevel = terrainDetail;
             TerrainQualityController.UpdateTerrain();
